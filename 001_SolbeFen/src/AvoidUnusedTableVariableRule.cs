@@ -6,6 +6,7 @@ using System.Globalization;
 using Microsoft.Data.Schema.StaticCodeAnalysis;
 using Microsoft.Data.Schema.SchemaModel;
 using Microsoft.Data.Schema.Extensibility;
+using Microsoft.Data.Schema.Sql;
 using Microsoft.Data.Schema.ScriptDom.Sql;
 using Microsoft.Data.Schema.Sql.SchemaModel;
 using System.Linq;

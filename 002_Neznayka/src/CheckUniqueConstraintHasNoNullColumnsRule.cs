@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.Globalization;
-using Microsoft.Data.Schema.Common;
 using Microsoft.Data.Schema;
 using Microsoft.Data.Schema.Extensibility;
 using Microsoft.Data.Schema.ModelBuilder;
@@ -32,7 +31,7 @@ namespace Neznayka
         /// </summary>
         public override IList<DataRuleProblem> Analyze(DataRuleSetting ruleSetting, DataRuleExecutionContext context)
         {
-            IList<DataRuleProblem> problems;
+            List<DataRuleProblem> problems;
             SqlSchemaModel model;
             ISqlModelElement modelElement;
             TSqlFragment tsqlFragment;

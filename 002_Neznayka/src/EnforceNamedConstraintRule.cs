@@ -18,8 +18,8 @@ using Microsoft.Data.Schema.Sql.SchemaModel;
 namespace Neznayka
 {
     /// <summary>
-    /// Reports every constraint in the script except those inside temporary tables, table variables
-    /// and table-returning function definitions.
+    /// Reports every constraint declared without a name, except those inside temporary tables, table
+    /// variables and table-returning function definitions.
     /// </summary>
     [SupportedElementType(typeof(ISqlTable))]
     [SupportedElementType(typeof(ISqlProcedure))]
@@ -45,7 +45,7 @@ namespace Neznayka
 
             EnforceNamedConstraintVisitor visitor = new EnforceNamedConstraintVisitor();
             fragment.Accept(visitor);
-            // First pass collects all constraints, whether named or not.
+            // First pass collects the constraints declared without a name.
             List<Constraint> constraints = visitor.Constraints;
             EnforceNamedConstraintDeclareTableVisitor visitor2 = new EnforceNamedConstraintDeclareTableVisitor();                
             // Second pass collects the enclosing fragments whose constraints are exempt from the
