@@ -70,8 +70,7 @@ namespace Microsoft.Data.Schema.ModelBuilder
                         break;
                     case Dom.AlterTableAddTableElementStatement alter:
                         SqlTable table = _model.GetElements<SqlTable>().FirstOrDefault(t =>
-                            _model.Comparer.Equals(t.Name.Parts[0], SchemaOf(alter.SchemaObjectName)) &&
-                            _model.Comparer.Equals(t.Name.Parts[1], alter.SchemaObjectName.BaseIdentifier.Value));
+                            IsOfTable(t, SchemaOf(alter.SchemaObjectName), alter.SchemaObjectName.BaseIdentifier.Value));
                         if (table != null)
                         {
                             foreach (Dom.UniqueConstraintDefinition key in alter.Definition.TableConstraints.OfType<Dom.UniqueConstraintDefinition>())
@@ -111,14 +110,14 @@ namespace Microsoft.Data.Schema.ModelBuilder
                 string schema = SchemaOf(create.SchemaObjectName);
                 string name = create.SchemaObjectName.BaseIdentifier.Value;
                 SqlTable table = AddElement(new SqlTable(), create, schema, name);
-                foreach (Dom.ColumnDefinition column in create.Definition.ColumnDefinitions.Where(c => c.ComputedColumnExpression == null))
-                {
-                    bool notNull = column.Constraints.OfType<Dom.NullableConstraintDefinition>().Any(c => !c.Nullable);
-                    AddElement(new SqlSimpleColumn { IsNullable = !notNull }, column, schema, name, column.ColumnIdentifier.Value);
-                }
-
                 foreach (Dom.ColumnDefinition column in create.Definition.ColumnDefinitions)
                 {
+                    if (column.ComputedColumnExpression == null)
+                    {
+                        bool notNull = column.Constraints.OfType<Dom.NullableConstraintDefinition>().Any(c => !c.Nullable);
+                        AddElement(new SqlSimpleColumn { IsNullable = !notNull }, column, schema, name, column.ColumnIdentifier.Value);
+                    }
+
                     foreach (Dom.UniqueConstraintDefinition key in column.Constraints.OfType<Dom.UniqueConstraintDefinition>())
                     {
                         AddKey(table, key, new[] { column.ColumnIdentifier.Value });
@@ -143,8 +142,7 @@ namespace Microsoft.Data.Schema.ModelBuilder
                 {
                     AddElement(new SqlPrimaryKeyConstraint { IsClustered = key.Clustered != false, DefiningTable = table }, key, schema, name);
                     foreach (SqlSimpleColumn column in _model.GetElements<SqlSimpleColumn>().Where(c =>
-                        _model.Comparer.Equals(c.Name.Parts[0], schema) && _model.Comparer.Equals(c.Name.Parts[1], table.Name.Parts[1]) &&
-                        columns.Contains(c.Name.Parts[2], _model.Comparer)))
+                        IsOfTable(c, schema, table.Name.Parts[1]) && columns.Contains(c.Name.Parts[2], _model.Comparer)))
                     {
                         column.IsNullable = false;
                     }
@@ -170,6 +168,14 @@ namespace Microsoft.Data.Schema.ModelBuilder
                 element.Fragment = _map[definition];
                 _model.Add(element);
                 return element;
+            }
+
+            /// <summary>
+            /// Whether the element's name starts with the given schema and table.
+            /// </summary>
+            private bool IsOfTable(SqlModelElement element, string schema, string table)
+            {
+                return _model.Comparer.Equals(element.Name.Parts[0], schema) && _model.Comparer.Equals(element.Name.Parts[1], table);
             }
 
             private static string SchemaOf(Dom.SchemaObjectName name)

@@ -54,17 +54,24 @@ namespace Microsoft.Data.Schema.StaticCodeAnalysis
 
     public abstract class StaticCodeAnalysisRule
     {
+        private DataRuleProperties _ruleProperties;
+
         /// <summary>
         /// The description is the text under the DataRule's DescriptionResourceId in the resource
-        /// its ResourceBaseName names, in the rule's assembly.
+        /// its ResourceBaseName names, in the rule's assembly; it is read once for each rule.
         /// </summary>
         public DataRuleProperties RuleProperties
         {
             get
             {
-                DataRuleAttribute rule = (DataRuleAttribute)Attribute.GetCustomAttribute(GetType(), typeof(DataRuleAttribute));
-                ResourceManager resources = new ResourceManager(rule.ResourceBaseName, GetType().Assembly);
-                return new DataRuleProperties(resources.GetString(rule.DescriptionResourceId));
+                if (_ruleProperties == null)
+                {
+                    DataRuleAttribute rule = (DataRuleAttribute)Attribute.GetCustomAttribute(GetType(), typeof(DataRuleAttribute));
+                    ResourceManager resources = new ResourceManager(rule.ResourceBaseName, GetType().Assembly);
+                    _ruleProperties = new DataRuleProperties(resources.GetString(rule.DescriptionResourceId));
+                }
+
+                return _ruleProperties;
             }
         }
 
