@@ -3,6 +3,7 @@
 // Microsoft.SqlServer.TransactSql.ScriptDom package.
 namespace Microsoft.Data.Schema.ModelBuilder
 {
+    using System;
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
@@ -17,11 +18,13 @@ namespace Microsoft.Data.Schema.ModelBuilder
 
         /// <summary>
         /// Each top-level CREATE of a file becomes an element whose script fragment is that
-        /// statement; a script that does not parse throws, naming file, line and message.
+        /// statement; a script that does not parse throws, naming file, line and message. The ALTER
+        /// TABLE statements of all the files are read after their other statements.
         /// </summary>
         public static SqlSchemaModel Load(params string[] files)
         {
             SqlSchemaModel model = new SqlSchemaModel();
+            List<Tuple<Loader, Dom.TSqlStatement>> statements = new List<Tuple<Loader, Dom.TSqlStatement>>();
             foreach (string file in files)
             {
                 IList<Dom.ParseError> errors;
@@ -39,10 +42,12 @@ namespace Microsoft.Data.Schema.ModelBuilder
                 Dictionary<Dom.TSqlFragment, TSqlFragment> map = new Dictionary<Dom.TSqlFragment, TSqlFragment>();
                 FragmentConverter.Convert(script, map);
                 Loader loader = new Loader(model, new SourceInformation { SourceName = file }, map);
-                foreach (Dom.TSqlStatement statement in ((Dom.TSqlScript)script).Batches.SelectMany(batch => batch.Statements))
-                {
-                    loader.Add(statement);
-                }
+                statements.AddRange(((Dom.TSqlScript)script).Batches.SelectMany(batch => batch.Statements).Select(statement => Tuple.Create(loader, statement)));
+            }
+
+            foreach (Tuple<Loader, Dom.TSqlStatement> statement in statements.OrderBy(pair => pair.Item2 is Dom.AlterTableAddTableElementStatement))
+            {
+                statement.Item1.Add(statement.Item2);
             }
 
             return model;

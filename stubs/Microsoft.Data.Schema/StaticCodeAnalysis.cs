@@ -127,6 +127,7 @@ namespace Microsoft.Data.Schema.Sql.StaticCodeAnalysis
     using System.Collections.Generic;
     using System.Linq;
     using System.Reflection;
+    using Microsoft.Data.Schema.SchemaModel;
     using Microsoft.Data.Schema.Sql.SchemaModel;
     using Microsoft.Data.Schema.StaticCodeAnalysis;
 
@@ -149,7 +150,8 @@ namespace Microsoft.Data.Schema.Sql.StaticCodeAnalysis
 
         /// <summary>
         /// Runs each rule once on every element that one of its SupportedElementType attributes
-        /// admits, element by element.
+        /// admits, element by element; a rule that throws there is reported on the error stream
+        /// and the run goes on.
         /// </summary>
         public static List<DataRuleProblem> Run(SqlSchemaModel model, IEnumerable<StaticCodeAnalysisRule> rules)
         {
@@ -160,7 +162,15 @@ namespace Microsoft.Data.Schema.Sql.StaticCodeAnalysis
                 {
                     if (rule.GetType().GetCustomAttributes<SupportedElementTypeAttribute>().Any(supported => supported.ElementType.IsInstanceOfType(element)))
                     {
-                        problems.AddRange(rule.Analyze(new DataRuleSetting(), new DataRuleExecutionContext(model, element, element.Fragment)));
+                        try
+                        {
+                            problems.AddRange(rule.Analyze(new DataRuleSetting(), new DataRuleExecutionContext(model, element, element.Fragment)));
+                        }
+                        catch (Exception e)
+                        {
+                            DataRuleAttribute id = rule.GetType().GetCustomAttribute<DataRuleAttribute>();
+                            Console.Error.WriteLine("{0}.{1} failed on {2}: {3}", id.Namespace, id.Id, model.DatabaseSchemaProvider.UserInteractionServices.GetElementName(element, ElementNameStyle.FullyQualifiedName), e.Message);
+                        }
                     }
                 }
             }
