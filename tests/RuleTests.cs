@@ -16,23 +16,30 @@ public class RuleTests
 {
     /// <summary>
     /// Writes the script to a file, loads it and runs the rule of the given id, as the host does;
-    /// returns the (line, column) of each problem.
+    /// returns the (line, column) of each problem. A rule that throws, which the runner reports on
+    /// the error stream, fails the test.
     /// </summary>
     private static List<(int, int)> Report(string sql, string ruleId)
     {
         string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sql");
         File.WriteAllText(file, sql);
+        TextWriter error = Console.Error;
+        StringWriter failures = new StringWriter();
+        Console.SetError(failures);
         try
         {
             IEnumerable<StaticCodeAnalysisRule> rules = SqlRuleRunner
                 .FindRules(typeof(AvoidUnusedVariablesRule).Assembly, typeof(Neznayka.EnforcePrimaryKeyRule).Assembly)
                 .Where(rule => rule.GetType().GetCustomAttribute<DataRuleAttribute>().Id == ruleId);
-            return SqlRuleRunner.Run(SqlModelBuilder.Load(file), rules)
+            List<(int, int)> problems = SqlRuleRunner.Run(SqlModelBuilder.Load(file), rules)
                 .Select(problem => (problem.StartLine, problem.StartColumn))
                 .ToList();
+            Assert.Equal(string.Empty, failures.ToString());
+            return problems;
         }
         finally
         {
+            Console.SetError(error);
             File.Delete(file);
         }
     }
