@@ -129,6 +129,10 @@ public class RuleTests
     {
         string sql = Procedure("    DECLARE @written int, @read int;\n    SET @written = 1;\n    SET @read = 2;\n    SELECT @read;");
         Assert.Equal(new[] { (4, 13) }, Report(sql, "DM0003"));
+
+        // SET @c = CURSOR FOR ... has no expression.
+        sql = Procedure("    DECLARE @cursor CURSOR;\n    SET @cursor = CURSOR FOR SELECT 1;");
+        Assert.Equal(new[] { (4, 13) }, Report(sql, "DM0003"));
     }
 
     [Fact]

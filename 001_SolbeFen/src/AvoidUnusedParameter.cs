@@ -94,8 +94,8 @@ namespace SolbeFen
                 paramList.Add(id.Value, id);
             }
 
-            // Counts how often each remaining name is referenced; after Except each count is
-            // normally 1.
+            // Counts how often each remaining name is referenced; Except drops only the named
+            // arguments themselves, as SqlLiteralComparer compares token ranges.
             foreach (Literal id in varCalls2)
             {
                 if (!varReferences.ContainsKey(id.Value))

@@ -99,8 +99,8 @@ namespace SolbeFen
         }
         else
         {
-          // Because of the Except above, no name can arrive twice, so every count stays at 1 and
-          // this branch is never reached.
+          // SqlLiteralComparer tells literals apart by their token range, so the Except above
+          // drops only the named arguments and each later use of a name counts again.
           referenceCounts[literal.Value]++;
         }
       }

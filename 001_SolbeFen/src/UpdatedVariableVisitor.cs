@@ -41,14 +41,15 @@ namespace SolbeFen
 		/// </summary>
 		public override void ExplicitVisit(SetVariableStatement node)
 		{
-			// Only variable targets are recorded; the right side is scanned for the variables it
-			// reads.
+			// Only variable targets are recorded; the right side, if any (SET @c = CURSOR FOR ... has
+			// none), is scanned for the variables it reads.
 			if (node.VariableName != null && node.VariableName.LiteralType == LiteralType.Variable)
 			{
 				SQLExpressionDependency exp = new SQLExpressionDependency(node.VariableName);
 
 				VariableUsageVisitor variableUsageVisitor = new VariableUsageVisitor();
-				node.Expression.Accept(variableUsageVisitor);
+				if (node.Expression != null)
+					node.Expression.Accept(variableUsageVisitor);
 				List<Literal> dependencies = variableUsageVisitor.VariableReferences;
 
 				exp.addDependencies(dependencies);

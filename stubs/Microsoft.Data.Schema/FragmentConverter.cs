@@ -104,8 +104,8 @@ namespace Microsoft.Data.Schema.ScriptDom.Sql
                 case Dom.DeclareTableVariableBody body:
                     return new DeclareTableBody { VariableName = (Literal)get(body.VariableName) };
                 case Dom.SetVariableStatement set:
-                    // SET @c = CURSOR FOR ... has a cursor definition in place of an expression.
-                    return new SetVariableStatement { VariableName = (Literal)get(set.Variable), Expression = get(set.Expression ?? (Dom.TSqlFragment)set.CursorDefinition) };
+                    // SET @c = CURSOR FOR ... has a cursor definition and no expression.
+                    return new SetVariableStatement { VariableName = (Literal)get(set.Variable), Expression = get(set.Expression) };
                 case Dom.SelectSetVariable select:
                     return new SelectSetVariable { VariableName = (Literal)get(select.Variable), Expression = get(select.Expression) };
                 case Dom.ExecuteStatement execute:
