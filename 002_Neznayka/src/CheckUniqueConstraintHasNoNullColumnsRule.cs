@@ -78,11 +78,12 @@ namespace Neznayka
                         tableColumns = ELNENORSettings.tableColumns(tableSchema + "." + tableName).ToList();
                         if ((tableColumns.Count != 0))
                         {
-                            // Unique-constraint columns are matched to table columns by name only,
-                            // through the SQL comparer; Parts[2] is the column part of a
-                            // schema.table.column name.
+                            // The statement's own unique-constraint columns are matched to table
+                            // columns by name, through the SQL comparer; Parts[2] is the column part
+                            // of a schema.table.column name.
                             var objCol = (
                                           from iCOl in foundObjects
+                                          where (SqlComparisonUtils.Contains(tf, iCOl))
                                           from tCol in tableColumns
                                           where (SqlComparer.CompareEqual(iCOl.ColumnIdentifier.Value, tCol.Name.Parts[2]))
                                           where (tCol.IsNullable)

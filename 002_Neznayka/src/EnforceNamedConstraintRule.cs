@@ -124,13 +124,14 @@ namespace Neznayka
             // TABLE") and declared-table return types are.
             if (node.ReturnType!=null)
             {
-                // Only the return type is added, so constraints in the function body stay subject
-                // to the rule.
+                // Only the return type is added; the body is still visited below, so its table
+                // variables are exempt too.
                 TableValuedFunctionReturnType TVT = node.ReturnType as TableValuedFunctionReturnType;
                 SelectFunctionReturnType SFT = node.ReturnType as SelectFunctionReturnType;
                 if (TVT!=null || SFT!=null)
                     _objects.Add(node.ReturnType);
             }
+            base.ExplicitVisit(node);
         }
         public override void ExplicitVisit(AlterFunctionStatement node)
         {
@@ -141,6 +142,7 @@ namespace Neznayka
                 if (TVT!=null || SFT!=null)
                     _objects.Add(node.ReturnType);
             }
+            base.ExplicitVisit(node);
         }
 
         public EnforceNamedConstraintDeclareTableVisitor()
