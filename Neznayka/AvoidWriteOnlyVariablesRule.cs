@@ -38,12 +38,12 @@ namespace Neznayka
             sqlFragment.Accept(namedvisitor);
 
             IEnumerable<Literal> namedParams = namedvisitor.NamedParameters;
-            VariableUsageVisitor val = new VariableUsageVisitor();
-            sqlFragment.Accept(val);
-            IEnumerable<Literal> varRefs = val.VariableReferences;
-            UpdatedVariableVisitor uvv = new UpdatedVariableVisitor();
-            sqlFragment.Accept(uvv);
-            List<SQLExpressionDependency> setVars = uvv.SetVariables;
+            VariableUsageVisitor usageVisitor = new VariableUsageVisitor();
+            sqlFragment.Accept(usageVisitor);
+            IEnumerable<Literal> varRefs = usageVisitor.VariableReferences;
+            UpdatedVariableVisitor updatedVisitor = new UpdatedVariableVisitor();
+            sqlFragment.Accept(updatedVisitor);
+            List<SQLExpressionDependency> setVars = updatedVisitor.SetVariables;
             // Parameters passed by name to a called procedure look like variable references, so
             // they are dropped before counting reads.
             IEnumerable<Literal> query = varRefs.Except(namedParams, new SqlLiteralComparer());
@@ -51,28 +51,28 @@ namespace Neznayka
             // All three maps use the collation comparer, so variable names differing only in case
             // may count as one.
             Dictionary<string, object> decls = new Dictionary<string, object>(SqlComparer.Comparer);
-            Dictionary<string, int> op = new Dictionary<string, int>(SqlComparer.Comparer);
-            Dictionary<string, int> opts = new Dictionary<string, int>(SqlComparer.Comparer);
+            Dictionary<string, int> occurrences = new Dictionary<string, int>(SqlComparer.Comparer);
+            Dictionary<string, int> assignments = new Dictionary<string, int>(SqlComparer.Comparer);
             foreach (Literal cv in varDeclarations)
             {
                 decls.Add(cv.Value, cv);
             }
-            bool changed = false;
+            bool stable = false;
             // Repeats until a pass removes nothing: dropping one write-only variable can remove
             // the only read of another, which then shows up as write-only on the next pass.
-            while (!changed)
+            while (!stable)
             {
-                // op counts every occurrence of a variable, whether it is being read or being
-                // assigned.
+                // occurrences counts every appearance of a variable, whether it is being read or
+                // being assigned.
                 foreach (Literal vr in refs)
                 {
-                    if (!op.ContainsKey(vr.Value))
+                    if (!occurrences.ContainsKey(vr.Value))
                     {
-                        op.Add(vr.Value, 1);
+                        occurrences.Add(vr.Value, 1);
                     }
                     else
                     {
-                        ++op[vr.Value];
+                        ++occurrences[vr.Value];
                     }
                 }
                 foreach (SQLExpressionDependency sd in setVars)
@@ -83,23 +83,23 @@ namespace Neznayka
                     // A self-reference such as SET @a = @a + 1 is subtracted, so it does not count
                     // as a read.
                     value -= targetDependency.FindAll(delegate(Literal e) { return SqlComparer.CompareEqual(e.Value, targetVariable.Value); }).Count;
-                    if (!opts.ContainsKey(targetVariable.Value))
+                    if (!assignments.ContainsKey(targetVariable.Value))
                     {
-                        opts.Add(targetVariable.Value, 1);
+                        assignments.Add(targetVariable.Value, 1);
                     }
                     else
                     {
-                        ++opts[targetVariable.Value];
+                        ++assignments[targetVariable.Value];
                     }
                     // On the first assignment the entry starts at 0 and the subtraction is not
                     // applied, so a variable seen only in SET contributes no base count.
-                    if (!op.ContainsKey(targetVariable.Value))
+                    if (!occurrences.ContainsKey(targetVariable.Value))
                     {
-                        op.Add(targetVariable.Value, 0);
+                        occurrences.Add(targetVariable.Value, 0);
                     }
                     else
                     {
-                        op[targetVariable.Value] += value;
+                        occurrences[targetVariable.Value] += value;
                     }
                 }
                 List<string> deleted = new List<string>();
@@ -108,8 +108,9 @@ namespace Neznayka
                     string curDecl = key;
                     // A variable is flagged when its occurrences exceed its assignments by exactly
                     // one, as when only the declaration sits beyond the assignments. Example:
-                    // declared, assigned twice, never read gives op 3 and opts 2, so 3 - 2 = 1.
-                    if (op.ContainsKey(curDecl) && opts.ContainsKey(curDecl) && op[curDecl] - opts[curDecl] == 1)
+                    // declared, assigned twice, never read gives occurrences 3 and assignments 2,
+                    // so 3 - 2 = 1.
+                    if (occurrences.ContainsKey(curDecl) && assignments.ContainsKey(curDecl) && occurrences[curDecl] - assignments[curDecl] == 1)
                     {
                         DataRuleProblem problem = new DataRuleProblem(this, string.Format(CultureInfo.CurrentCulture, RuleProperties.Description, SqlRuleUtils.GetElementName(sqlSchemaModel, sqlElement)), sqlElement);
                         SqlRuleUtils.UpdateProblemPosition(problem, ((TSqlFragment)decls[curDecl]).StartOffset, ((TSqlFragment)decls[curDecl]).FragmentLength);
@@ -125,26 +126,26 @@ namespace Neznayka
                     refs.RemoveAll(delegate(Literal e) { return SqlComparer.CompareEqual(e.Value, deletedKey); });
                     setVars.RemoveAll(delegate(SQLExpressionDependency e) { return SqlComparer.CompareEqual(e.Variable.Value, deletedKey);});
                     decls.Remove(deletedKey);
-                    op.Remove(deletedKey);
-                    opts.Remove(deletedKey);
+                    occurrences.Remove(deletedKey);
+                    assignments.Remove(deletedKey);
                 }
                 // Resets the counts of surviving variables to 1 before the next pass; the
                 // reference loop adds to these values again rather than starting from zero.
                 foreach (string opKey in decls.Keys)
                 {
                     string curDecl = opKey;
-                    if (op.ContainsKey(curDecl))
+                    if (occurrences.ContainsKey(curDecl))
                     {
-                        op[curDecl] = 1;
+                        occurrences[curDecl] = 1;
                     }
-                    if (opts.ContainsKey(curDecl))
+                    if (assignments.ContainsKey(curDecl))
                     {
-                        opts[curDecl] = 1;
+                        assignments[curDecl] = 1;
                     }
                 }
                 if (deleted.Count == 0)
                 {
-                    changed = true;
+                    stable = true;
                 }
             }
             return problems;

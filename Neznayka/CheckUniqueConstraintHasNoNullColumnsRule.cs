@@ -82,12 +82,12 @@ namespace Neznayka
                             // columns by name, through the SQL comparer; Parts[2] is the column part
                             // of a schema.table.column name.
                             var objCol = (
-                                          from iCOl in foundObjects
-                                          where (SqlComparisonUtils.Contains(tf, iCOl))
+                                          from iCol in foundObjects
+                                          where (SqlComparisonUtils.Contains(tf, iCol))
                                           from tCol in tableColumns
-                                          where (SqlComparer.CompareEqual(iCOl.ColumnIdentifier.Value, tCol.Name.Parts[2]))
+                                          where (SqlComparer.CompareEqual(iCol.ColumnIdentifier.Value, tCol.Name.Parts[2]))
                                           where (tCol.IsNullable)
-                                          select iCOl
+                                          select iCol
                                           ).ToList();
 
                             foreach (ColumnWithSortOrder tc in objCol.ToList())

@@ -64,11 +64,11 @@ namespace Neznayka
               IEnumerable<ColumnWithSortOrder> result =
                   ListObjects
                   .SelectMany(
-                     iCOl => tableColumns, 
-                     (iCOl, tCol) => new { iCOl, tCol })
-                  .Where(d => SqlComparer.CompareEqual(d.iCOl.ColumnIdentifier.Value, d.tCol.Name.Parts[2]))
+                     iCol => tableColumns, 
+                     (iCol, tCol) => new { iCol, tCol })
+                  .Where(d => SqlComparer.CompareEqual(d.iCol.ColumnIdentifier.Value, d.tCol.Name.Parts[2]))
                   .Where(d => d.tCol.IsNullable)
-                  .Select(d => d.iCOl);
+                  .Select(d => d.iCol);
 
                 // The query is deferred; copying it here runs the join once before problems are
                 // built.

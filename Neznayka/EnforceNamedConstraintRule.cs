@@ -47,12 +47,12 @@ namespace Neznayka
             fragment.Accept(visitor);
             // First pass collects the constraints declared without a name.
             List<Constraint> constraints = visitor.Constraints;
-            EnforceNamedConstraintDeclareTableVisitor visitor2 = new EnforceNamedConstraintDeclareTableVisitor();                
+            EnforceNamedConstraintDeclareTableVisitor declareTableVisitor = new EnforceNamedConstraintDeclareTableVisitor();                
             // Second pass collects the enclosing fragments whose constraints are exempt from the
             // rule.
-            fragment.Accept(visitor2);
+            fragment.Accept(declareTableVisitor);
             
-            List<TSqlFragment> tableDeclarations = visitor2.Objects;
+            List<TSqlFragment> tableDeclarations = declareTableVisitor.Objects;
             
             // A constraint is kept only when no exempt fragment contains it, so a constraint
             // inside a "#" table or a table variable is never reported.

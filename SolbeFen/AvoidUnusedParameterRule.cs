@@ -56,10 +56,10 @@ namespace SolbeFen
             fragment.Accept(clrWrappersVisitor);
             List<ProcedureStatementBodyBase> clrWrappers = clrWrappersVisitor.CLRWrappers;
 
-            ParameterDeclarationVisitor displayVisitor = new ParameterDeclarationVisitor();
-            fragment.Accept(displayVisitor);
+            ParameterDeclarationVisitor parameterVisitor = new ParameterDeclarationVisitor();
+            fragment.Accept(parameterVisitor);
 
-            IEnumerable<ProcedureParameter> paramDeclarations = displayVisitor.ParameterDeclarations;
+            IEnumerable<ProcedureParameter> paramDeclarations = parameterVisitor.ParameterDeclarations;
             IEnumerable<Identifier> paramsAll = paramDeclarations.Select(t => t.Name);
             // A parameter is kept only if no CLR wrapper body contains it; parameters of a wrapper
             // are never reported.

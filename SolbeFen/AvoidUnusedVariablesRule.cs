@@ -45,9 +45,9 @@ namespace SolbeFen
             Debug.Assert(sqlModelElement != null, "ISqlModelElement is expected");
             TSqlFragment fragment = context.ScriptFragment as TSqlFragment;
             Debug.Assert(fragment != null, "TSqlFragment is expected");
-            VariableDeclarationVisitor visitor1 = new VariableDeclarationVisitor();
-            fragment.Accept(visitor1);
-            List<Literal> varDeclarations = visitor1.VariableDeclarations;
+            VariableDeclarationVisitor declarationVisitor = new VariableDeclarationVisitor();
+            fragment.Accept(declarationVisitor);
+            List<Literal> varDeclarations = declarationVisitor.VariableDeclarations;
             
             // Named EXEC arguments are taken out so "@p = @v" does not count "@p" as a use of a
             // local variable.

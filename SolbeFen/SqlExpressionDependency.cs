@@ -27,9 +27,9 @@ namespace SolbeFen
 			this._dependencies = new List<Literal>();
 		}
 
-		public SQLExpressionDependency(Literal _variable1)
+		public SQLExpressionDependency(Literal variable)
 		{
-			this._variable = _variable1;
+			this._variable = variable;
 			this._dependencies = new List<Literal>();
 		}
 

@@ -68,10 +68,10 @@ namespace SolbeFen
                 // Only the first identifier of the type name is tested, and it is lowered to match
                 // the lowered exclusion list.
                 var declarationType = declaration.DataType.Name.Identifiers[0].Value.ToLower();
-                bool exCludedVariableTypeFound = excludedVariableTypes.IsMatch(declarationType);
+                bool excludedVariableTypeFound = excludedVariableTypes.IsMatch(declarationType);
                 // A name at or below the minimum is flagged; with a minimum of 3, @ab (length 3 if
                 // the at sign is counted) is reported.
-                if (!exCludedVariableTypeFound &&
+                if (!excludedVariableTypeFound &&
                     declaration.VariableName.Value.Length <= ELNENORSettings.MinimumVariableNameLength)
                 {
                     DataRuleProblem problem = new DataRuleProblem(this, string.Format(CultureInfo.CurrentCulture, RuleProperties.Description, SqlRuleUtils.GetElementName(model, modelElement)), modelElement);
