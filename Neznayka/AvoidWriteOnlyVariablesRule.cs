@@ -46,11 +46,10 @@ namespace Neznayka
             List<SQLExpressionDependency> setVars = updatedVisitor.SetVariables;
             // Parameters passed by name to a called procedure look like variable references, so
             // they are dropped before counting reads.
-            IEnumerable<Literal> query = varRefs.Except(namedParams, new SqlLiteralComparer());
-            List<Literal> refs = query.ToList();
+            List<Literal> refs = varRefs.Except(namedParams, new SqlLiteralComparer()).ToList();
             // All three maps use the collation comparer, so variable names differing only in case
             // may count as one.
-            Dictionary<string, object> decls = new Dictionary<string, object>(SqlComparer.Comparer);
+            Dictionary<string, Literal> decls = new Dictionary<string, Literal>(SqlComparer.Comparer);
             Dictionary<string, int> occurrences = new Dictionary<string, int>(SqlComparer.Comparer);
             Dictionary<string, int> assignments = new Dictionary<string, int>(SqlComparer.Comparer);
             foreach (Literal cv in varDeclarations)
@@ -113,7 +112,7 @@ namespace Neznayka
                     if (occurrences.ContainsKey(curDecl) && assignments.ContainsKey(curDecl) && occurrences[curDecl] - assignments[curDecl] == 1)
                     {
                         DataRuleProblem problem = new DataRuleProblem(this, string.Format(CultureInfo.CurrentCulture, RuleProperties.Description, SqlRuleUtils.GetElementName(sqlSchemaModel, sqlElement)), sqlElement);
-                        SqlRuleUtils.UpdateProblemPosition(problem, ((TSqlFragment)decls[curDecl]).StartOffset, ((TSqlFragment)decls[curDecl]).FragmentLength);
+                        SqlRuleUtils.UpdateProblemPosition(problem, decls[curDecl].StartOffset, decls[curDecl].FragmentLength);
                         problems.Add(problem);
                         deleted.Add(curDecl);
                     }
@@ -122,7 +121,7 @@ namespace Neznayka
                 {
                     // Removes the reads made inside a flagged variable's assignments, so variables
                     // used only to feed it lose those reads next pass.
-                    setVars.FindAll(delegate(SQLExpressionDependency e) { return SqlComparer.CompareEqual(e.Variable.Value, deletedKey);}).ForEach(delegate(SQLExpressionDependency e){e.Dependencies.ToList().ForEach(delegate(Literal d) { refs.RemoveAll(delegate(Literal vr) { return SqlComparisonUtils.Equals((TSqlFragment)vr, (TSqlFragment)d); }); }); });
+                    setVars.FindAll(delegate(SQLExpressionDependency e) { return SqlComparer.CompareEqual(e.Variable.Value, deletedKey);}).ForEach(delegate(SQLExpressionDependency e){e.Dependencies.ToList().ForEach(delegate(Literal d) { refs.RemoveAll(delegate(Literal vr) { return SqlComparisonUtils.Equals(vr, d); }); }); });
                     refs.RemoveAll(delegate(Literal e) { return SqlComparer.CompareEqual(e.Value, deletedKey); });
                     setVars.RemoveAll(delegate(SQLExpressionDependency e) { return SqlComparer.CompareEqual(e.Variable.Value, deletedKey);});
                     decls.Remove(deletedKey);

@@ -74,8 +74,7 @@ namespace Neznayka
                             tableSchema = parentObject.SchemaObjectName.SchemaIdentifier.Value;
                         }
 
-                        var tableColumns = new List<ISqlSimpleColumn>();
-                        tableColumns = ELNENORSettings.tableColumns(tableSchema + "." + tableName).ToList();
+                        var tableColumns = ELNENORSettings.tableColumns(tableSchema + "." + tableName).ToList();
                         if ((tableColumns.Count != 0))
                         {
                             // The statement's own unique-constraint columns are matched to table
@@ -90,7 +89,7 @@ namespace Neznayka
                                           select iCol
                                           ).ToList();
 
-                            foreach (ColumnWithSortOrder tc in objCol.ToList())
+                            foreach (ColumnWithSortOrder tc in objCol)
                             {
                                 report.Add(tc);
                             }

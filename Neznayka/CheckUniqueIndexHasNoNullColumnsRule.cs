@@ -52,10 +52,9 @@ namespace Neznayka
             List<ColumnWithSortOrder> ListObjects = visitor.Objects;
             
             //Getting table columns
-            List<ISqlSimpleColumn> tableColumns = new List<ISqlSimpleColumn>();
             // The key is "schema.object"; if no columns are known for it, the rule reports
             // nothing.
-            tableColumns = ELNENORSettings.tableColumns(ownerSchemaName + "." + ownerObjectName).ToList();
+            List<ISqlSimpleColumn> tableColumns = ELNENORSettings.tableColumns(ownerSchemaName + "." + ownerObjectName).ToList();
 
             if (tableColumns.Count!=0){
               // Pairs every index column with every table column and keeps the nullable ones whose

@@ -56,7 +56,7 @@ namespace Neznayka
             
             // A constraint is kept only when no exempt fragment contains it, so a constraint
             // inside a "#" table or a table variable is never reported.
-            List<TSqlFragment> listOfconstraintDec = ((from cons in constraints where !(tableDeclarations.Any(dec => SqlComparisonUtils.Contains(dec,cons))) select cons).Select(n => (TSqlFragment)n)).ToList();
+            List<Constraint> listOfconstraintDec = (from cons in constraints where !(tableDeclarations.Any(dec => SqlComparisonUtils.Contains(dec,cons))) select cons).ToList();
       
             foreach (TSqlFragment curDeclStatement in listOfconstraintDec){
 
@@ -126,9 +126,7 @@ namespace Neznayka
             {
                 // Only the return type is added; the body is still visited below, so its table
                 // variables are exempt too.
-                TableValuedFunctionReturnType TVT = node.ReturnType as TableValuedFunctionReturnType;
-                SelectFunctionReturnType SFT = node.ReturnType as SelectFunctionReturnType;
-                if (TVT!=null || SFT!=null)
+                if (node.ReturnType is TableValuedFunctionReturnType || node.ReturnType is SelectFunctionReturnType)
                     _objects.Add(node.ReturnType);
             }
             base.ExplicitVisit(node);
@@ -137,9 +135,7 @@ namespace Neznayka
         {
             if (node.ReturnType!=null)
             {
-                TableValuedFunctionReturnType TVT = node.ReturnType as TableValuedFunctionReturnType;
-                SelectFunctionReturnType SFT = node.ReturnType as SelectFunctionReturnType;
-                if (TVT!=null || SFT!=null)
+                if (node.ReturnType is TableValuedFunctionReturnType || node.ReturnType is SelectFunctionReturnType)
                     _objects.Add(node.ReturnType);
             }
             base.ExplicitVisit(node);

@@ -79,12 +79,11 @@ namespace SolbeFen
             List<Literal> varPointers = visitor.VariableReferences;
 
             //remove named pointers of params
-            IEnumerable<Literal> varCalls = varPointers.Except(namedParams, new SqlLiteralComparer());
-            List<Literal> varCalls2 = varCalls.ToList();
+            List<Literal> varCalls = varPointers.Except(namedParams, new SqlLiteralComparer()).ToList();
             
             // Keys use the model comparer, so "@A" and "@a" are the same key under a
             // case-insensitive collation.
-            Dictionary<string, object> paramList = new Dictionary<string, object>(SqlComparer.Comparer);
+            Dictionary<string, Identifier> paramList = new Dictionary<string, Identifier>(SqlComparer.Comparer);
             Dictionary<string, int> varReferences = new Dictionary<string, int>(SqlComparer.Comparer);
 
             foreach (Identifier id in paramToPerform)
@@ -96,7 +95,7 @@ namespace SolbeFen
 
             // Counts how often each remaining name is referenced; Except drops only the named
             // arguments themselves, as SqlLiteralComparer compares token ranges.
-            foreach (Literal id in varCalls2)
+            foreach (Literal id in varCalls)
             {
                 if (!varReferences.ContainsKey(id.Value))
                 {
@@ -127,8 +126,8 @@ namespace SolbeFen
                         // The problem is placed on the parameter's name in the declaration, not on
                         // the whole procedure.
                         SqlRuleUtils.UpdateProblemPosition(
-                            ruleProblem, ((Identifier)paramList[param]).StartOffset,
-                            ((Identifier)paramList[param]).FragmentLength);
+                            ruleProblem, paramList[param].StartOffset,
+                            paramList[param].FragmentLength);
                         ruleProblems.Add(ruleProblem);
                     }
                 }
@@ -142,8 +141,8 @@ namespace SolbeFen
                                 SqlRuleUtils.GetElementName(sqlModel, sqlModelElement)),
                             sqlModelElement);
                     SqlRuleUtils.UpdateProblemPosition(
-                        ruleProblem, ((Identifier)paramList[param]).StartOffset,
-                        ((Identifier)paramList[param]).FragmentLength);
+                        ruleProblem, paramList[param].StartOffset,
+                        paramList[param].FragmentLength);
                     ruleProblems.Add(ruleProblem);
                 }
             }

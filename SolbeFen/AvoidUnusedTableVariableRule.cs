@@ -72,14 +72,11 @@ namespace SolbeFen
       scriptFragment.Accept(varUsageVisitor);
       List<Literal> usedVariables = varUsageVisitor.VariableReferences;
       // remove the named "parameter" values from the list of used values
-      IEnumerable<Literal> realUsedVariables = usedVariables.Except(namedParameters, new SqlLiteralComparer());
-
-      // process list of variables returned
-      List<Literal> referencedVariablesList = realUsedVariables.ToList();
+      List<Literal> referencedVariablesList = usedVariables.Except(namedParameters, new SqlLiteralComparer()).ToList();
 
       // Create a dictionary of declared variable names mapped to their
       // declaration tokens
-      Dictionary<string, object> varNameMap = new Dictionary<string, object>(SqlComparer.Comparer);
+      Dictionary<string, Literal> varNameMap = new Dictionary<string, Literal>(SqlComparer.Comparer);
       // Keyed with the same SQL comparer as varNameMap so that lookups by declared name match
       // references that differ only as the comparer allows.
       Dictionary<string, int> referenceCounts = new Dictionary<string, int>(SqlComparer.Comparer);
@@ -118,7 +115,7 @@ namespace SolbeFen
 
             // The problem is placed on the declaring literal, so it points at the DECLARE rather
             // than the element as a whole.
-            SqlRuleUtils.UpdateProblemPosition(problem, ((Literal)varNameMap[varName]).StartOffset, ((Literal)varNameMap[varName]).FragmentLength);
+            SqlRuleUtils.UpdateProblemPosition(problem, varNameMap[varName].StartOffset, varNameMap[varName].FragmentLength);
             problemCollection.Add(problem);
           }
         }
@@ -127,7 +124,7 @@ namespace SolbeFen
         {
           DataRuleProblem problem = new DataRuleProblem(this, String.Format(CultureInfo.CurrentCulture, this.RuleProperties.Description, SqlRuleUtils.GetElementName(sqlModel, sqlModelElem)), sqlModelElem);
           
-          SqlRuleUtils.UpdateProblemPosition(problem, ((Literal)varNameMap[varName]).StartOffset, ((Literal)varNameMap[varName]).FragmentLength);
+          SqlRuleUtils.UpdateProblemPosition(problem, varNameMap[varName].StartOffset, varNameMap[varName].FragmentLength);
           problemCollection.Add(problem);
         }
       }

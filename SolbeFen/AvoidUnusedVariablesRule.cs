@@ -62,10 +62,9 @@ namespace SolbeFen
             List<Literal> varPointers = visitor.VariableReferences;
 
             //remove named pointers of params
-            IEnumerable<Literal> varCalls = varPointers.Except(namedParams, new SqlLiteralComparer());
-            List<Literal> varCalls2 = varCalls.ToList();
+            List<Literal> varCalls = varPointers.Except(namedParams, new SqlLiteralComparer()).ToList();
             
-            Dictionary<string, object> varList = new Dictionary<string, object>(SqlComparer.Comparer);
+            Dictionary<string, Literal> varList = new Dictionary<string, Literal>(SqlComparer.Comparer);
             Dictionary<string, int> varReferences = new Dictionary<string, int>(SqlComparer.Comparer);
 
             foreach (Literal id in varDeclarations)
@@ -75,7 +74,7 @@ namespace SolbeFen
                 varList.Add(id.Value, id);
             }
 
-            foreach (Literal id in varCalls2)
+            foreach (Literal id in varCalls)
             {
                 if (!varReferences.ContainsKey(id.Value))
                 {
@@ -105,8 +104,8 @@ namespace SolbeFen
                             sqlModelElement);
                         // The problem is placed on the variable name in its DECLARE.
                         SqlRuleUtils.UpdateProblemPosition(
-                            ruleProblem, ((Literal)varList[var]).StartOffset,
-                            ((Literal)varList[var]).FragmentLength);
+                            ruleProblem, varList[var].StartOffset,
+                            varList[var].FragmentLength);
                         ruleProblems.Add(ruleProblem);
                     }
                 }
@@ -120,8 +119,8 @@ namespace SolbeFen
                             SqlRuleUtils.GetElementName(sqlModel, sqlModelElement)),
                         sqlModelElement);
                     SqlRuleUtils.UpdateProblemPosition(
-                        ruleProblem, ((Literal)varList[var]).StartOffset,
-                        ((Literal)varList[var]).FragmentLength);
+                        ruleProblem, varList[var].StartOffset,
+                        varList[var].FragmentLength);
                     ruleProblems.Add(ruleProblem);
                 }
             }

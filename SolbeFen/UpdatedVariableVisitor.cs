@@ -30,7 +30,7 @@ namespace SolbeFen
 				Literal literal = node.ParameterValue as Literal;
 				if (literal != null && literal.LiteralType == LiteralType.Variable)
 				{
-					SQLExpressionDependency exp = new SQLExpressionDependency((Literal)node.ParameterValue);
+					SQLExpressionDependency exp = new SQLExpressionDependency(literal);
 					_targets.Add(exp);
 				}
 			}
