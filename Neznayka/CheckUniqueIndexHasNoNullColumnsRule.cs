@@ -49,7 +49,7 @@ namespace Neznayka
             fragment.Accept(visitor);
             
             
-            List<ColumnWithSortOrder> ListObjects = visitor.Objects;
+            List<ColumnWithSortOrder> indexColumns = visitor.Objects;
             
             //Getting table columns
             // The key is "schema.object"; if no columns are known for it, the rule reports
@@ -61,7 +61,7 @@ namespace Neznayka
               // third name part matches, compared with SQL identifier rules rather than ordinal
               // string equality.
               IEnumerable<ColumnWithSortOrder> result =
-                  ListObjects
+                  indexColumns
                   .SelectMany(
                      iCol => tableColumns, 
                      (iCol, tCol) => new { iCol, tCol })
@@ -69,14 +69,7 @@ namespace Neznayka
                   .Where(d => d.tCol.IsNullable)
                   .Select(d => d.iCol);
 
-                // The query is deferred; copying it here runs the join once before problems are
-                // built.
-                List<TSqlFragment> listResult = new List<TSqlFragment>();
-
-                foreach(var val in result)
-                    listResult.Add(val);
-
-                foreach (TSqlFragment declareDec in listResult)
+                foreach (TSqlFragment indexColumn in result)
                 {
                     // Create a problem and report it
                     DataRuleProblem problem = new DataRuleProblem(
@@ -89,7 +82,7 @@ namespace Neznayka
 
                     // Each problem points at the index column's own text, not the whole index
                     // statement.
-                    SqlRuleUtils.UpdateProblemPosition(problem, declareDec.StartOffset, declareDec.FragmentLength);
+                    SqlRuleUtils.UpdateProblemPosition(problem, indexColumn.StartOffset, indexColumn.FragmentLength);
 
                     problems.Add(problem);
                 }                

@@ -37,7 +37,7 @@ namespace Neznayka
             string tabschema = sqlElement.Name.Parts[0];
             string tabname = sqlElement.Name.Parts[1];
             List<ISqlIndex> clusteredIndexes = ModelIndexAndKeysUtils.getClusteredIndexes(tabschema, tabname);
-            List<TSqlFragment> clusteredKeyIndicies = new List<TSqlFragment>();
+            List<TSqlFragment> tablesWithoutClusteredIndex = new List<TSqlFragment>();
             // Checks in order clustered index, clustered primary key, clustered unique constraint;
             // later lookups run only when earlier ones find nothing.
             if (clusteredIndexes.Count == 0)
@@ -50,15 +50,15 @@ namespace Neznayka
                     {
                         // With no clustered structure the whole table fragment is reported, so at
                         // most one problem is raised per table.
-                        clusteredKeyIndicies.Add(sqlFragment);
+                        tablesWithoutClusteredIndex.Add(sqlFragment);
                     }
                 }
             }
 
-            foreach(TSqlFragment index in clusteredKeyIndicies)
+            foreach(TSqlFragment table in tablesWithoutClusteredIndex)
             {
                 DataRuleProblem problem = new DataRuleProblem(this, string.Format(CultureInfo.CurrentCulture, RuleProperties.Description, SqlRuleUtils.GetElementName(sqlSchemaModel, sqlElement)), sqlElement);
-                SqlRuleUtils.UpdateProblemPosition(problem, index.StartOffset, index.FragmentLength);
+                SqlRuleUtils.UpdateProblemPosition(problem, table.StartOffset, table.FragmentLength);
                 problems.Add(problem);
             }
             return problems;
